@@ -1,0 +1,39 @@
+using System.Windows;
+
+namespace DrateVan.ucControl
+{
+    /// <summary>
+    /// ModifyLogin.xaml 的交互逻辑
+    /// </summary>
+    public partial class ModifyLogin : Window
+    {
+        /// <summary>
+        /// Stays false unless the matching code is entered; the caller reads it after the dialog
+        /// closes.
+        /// </summary>
+        public bool result = false;
+        public ModifyLogin()
+        {
+            InitializeComponent();
+        }
+
+        private void enter_Click(object sender, RoutedEventArgs e)
+        {
+            if (password.Text == "5566")
+            {
+                // Set before Close so the value is already true when the dialog returns.
+                result = true;
+                this.Close();
+                return;
+            }
+            result = false;
+            errorTip.Text = "Password error !";
+        }
+
+        private void close_Click(object sender, RoutedEventArgs e)
+        {
+            // Leaves result as it is, so closing never grants access.
+            this.Close();
+        }
+    }
+}
