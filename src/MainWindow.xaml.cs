@@ -105,10 +105,9 @@ namespace DrateVan
         /// <param name="message"></param>
         private void Alert(string message)
         {
-            // The action body is empty, so Alert shows nothing; it only marshals that empty action
-            // onto the UI thread when called from another thread.
             Action action = () =>
             {
+                MessageBox.Show(message);
             };
 
             if (Dispatcher.CheckAccess())

@@ -7,14 +7,10 @@ using System.Windows.Input;
 using DrateVan.RS232Class;
 using DrateVan.Common.Converters;
 using DrateVan.Common;
-using DrateVan.Common.CRC16;
-using DrateVan.Common.InI;
 using DrateVan.ucControl;
 using DrateVan.ucLogger;
 
 using GalaSoft.MvvmLight.Messaging;
-using Telerik.Windows.Data;
-using Telerik.Windows.Controls.GridView;
 
 
 namespace DrateVan.ucMonitor
