@@ -37,9 +37,9 @@ namespace DrateVan.RS232Class
 
         public RS232_send()
         {
-            // The thread is a foreground thread that loops forever, so while it runs the process
-            // stays alive.
+            // The thread loops forever; as a background thread it ends with the process.
             RS232TimeOverThread = new Thread(Rs232OT);
+            RS232TimeOverThread.IsBackground = true;
             RS232TimeOverThread.Start();
         }
         private int Rs232Error(int arg)
@@ -76,6 +76,7 @@ namespace DrateVan.RS232Class
                     command_tmp[1] = temp[1];
                     // Data_send must have a subscriber, or this throws on the background thread.
                     Data_send(temp);
+                    error_times = 0;
                     DateTime old_time = DateTime.Now;
                     while (true)
                     {
@@ -99,8 +100,7 @@ namespace DrateVan.RS232Class
                             {
                                 old_time = DateTime.Now;
                                 Data_send(temp);
-                                // error_times is reset only on success, so failures carry over to
-                                // the next frame.
+                                // error_times counts the resends of this frame only.
                                 error_times++;
                                 if (error_times > 3)
                                 {
@@ -176,11 +176,15 @@ namespace DrateVan.RS232Class
             ByteCommand.CopyTo(temp, 0);
             length.CopyTo(temp, 2);
             ByteData.CopyTo(temp, 3);
-            SendRecvBuffer.Add(temp);
+            lock (objlock)
+            {
+                SendRecvBuffer.Add(temp);
+            }
             ListWriteFlag = false;
         }
         public byte[] GetListLastArray()
         {
+            lock (objlock)
             {
                 // Takes the oldest frame (FIFO) despite the "Last" in the name, and throws if the
                 // list is empty.
