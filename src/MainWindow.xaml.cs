@@ -45,7 +45,7 @@ namespace DrateVan
         private const int THRESH_VALUE = 1024;
         private const int TIMEOUT = 20;
 
-        public static string langName;
+        public static string langName = "DefaultLanguage";
 
         /// <summary>
         /// 配置
@@ -319,8 +319,7 @@ namespace DrateVan
                 }
                 Thread.Sleep(100);
 
-                // Environment.Exit ends the process, including the foreground receive thread,
-                // which would otherwise keep it alive.
+                // Environment.Exit ends the process at once, with its background threads.
                 Environment.Exit(0);
 
             }
@@ -343,23 +342,26 @@ namespace DrateVan
             {
                 int count = sp.BytesToRead;
                 byte[] data = new byte[count];
-                sp.Read(data, 0, count);
+                Array.Resize(ref data, sp.Read(data, 0, count));
 
-                // Bytes are appended here and removed in bulk by ReceivedDataHandler under
-                // objlock.
-                receiveBuffer.AddRange(data);
+                // Bytes are appended here and removed in bulk by ReceivedDataHandler under the
+                // same lock (objlock is receiveBuffer there).
+                lock (receiveBuffer)
+                {
+                    receiveBuffer.AddRange(data);
 
-                // 已收到数据量为1024，启动接收协议处理
-                if (receiveBuffer.Count >= THRESH_VALUE && receiveBuffer[receiveBuffer.Count - 1] == 0x2A)
-                {
-                    //修改接收完一帧处理数据
-                    receive_thread_flag = true;
-                }
-                else //继续接收，无法取得线程资源
-                {
-                    // Smaller batches wait for the 20 ms check timer, which flags them if they
-                    // still end in '*'.
-                    StartCheckTimer();
+                    // 已收到数据量为1024，启动接收协议处理
+                    if (receiveBuffer.Count >= THRESH_VALUE && receiveBuffer[receiveBuffer.Count - 1] == 0x2A)
+                    {
+                        //修改接收完一帧处理数据
+                        receive_thread_flag = true;
+                    }
+                    else //继续接收，无法取得线程资源
+                    {
+                        // Smaller batches wait for the 20 ms check timer, which flags them if they
+                        // still end in '*'.
+                        StartCheckTimer();
+                    }
                 }
             }
 
@@ -376,9 +378,12 @@ namespace DrateVan
 
             // Covers the under-1024 case; a buffer of 1024 or more that does not end in '*' stays
             // until more data arrives.
-            if (receiveBuffer.Count < THRESH_VALUE && receiveBuffer.Count > 0 && receiveBuffer[receiveBuffer.Count - 1] == 0x2A)
+            lock (receiveBuffer)
             {
-                receive_thread_flag = true;
+                if (receiveBuffer.Count < THRESH_VALUE && receiveBuffer.Count > 0 && receiveBuffer[receiveBuffer.Count - 1] == 0x2A)
+                {
+                    receive_thread_flag = true;
+                }
             }
 
         }
@@ -417,7 +422,7 @@ namespace DrateVan
 
                     if (recvBuffer.Count == 0)
                     {
-                        return;
+                        continue;
                     }
                     Dispatcher.Invoke(() =>
                     {
@@ -567,6 +572,7 @@ namespace DrateVan
                 serialPort.DiscardOutBuffer();
                 ok = true;
                 dataHandler = new Thread(ReceivedDataHandler);
+                dataHandler.IsBackground = true;
                 dataHandler.Start();
             }
             catch (Exception ex)
