@@ -19,7 +19,9 @@ namespace DrateVan.ucControl
 
         private void enter_Click(object sender, RoutedEventArgs e)
         {
-            if (password.Text == "5566")
+            // 工程师密码放在 Config\login.conf 中，不写在程序里；文件不存在时不能进入
+            Configuration login = Configuration.Read("Config\\login.conf");
+            if (login != null && password.Text == login.GetString("password"))
             {
                 // Set before Close so the value is already true when the dialog returns.
                 result = true;

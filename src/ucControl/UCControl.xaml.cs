@@ -136,6 +136,7 @@ namespace DrateVan.ucControl
                     default:
                         return;
                 }
+                comboIndex = PriorityComboBox.SelectedIndex;
             }
             else
             {

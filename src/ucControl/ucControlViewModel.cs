@@ -362,8 +362,8 @@ namespace DrateVan.ucControl
         }
 
         /// <summary>
-        /// Frequency edits are allowed only when frequency is under inside control and not locked.
-        /// This rule is kept together with BoollockFreq and isPaEn.
+        /// Frequency edits are allowed only when frequency is under inside control, not locked and
+        /// the PA is off. This rule is kept together with BoollockFreq and isPaEn.
         /// </summary>
         private bool _FreqInsideControl;
         public bool FreqInsideControl
@@ -374,7 +374,7 @@ namespace DrateVan.ucControl
                 if (value != _FreqInsideControl)
                 {
                     _FreqInsideControl = value;
-                    if (BoollockFreq == false)    //频率不锁定，是否内控
+                    if (BoollockFreq == false && isPaEn)    //频率不锁定，PA未开，是否内控
                     {
                         isFreqEditEnable = value;
                     }
@@ -388,7 +388,8 @@ namespace DrateVan.ucControl
         }
 
         /// <summary>
-        /// Pulse-width editing follows inside control alone, since there is no pulse-width lock.
+        /// Pulse-width editing follows inside control and the PA state, since there is no
+        /// pulse-width lock.
         /// </summary>
         private bool _PWInsideControl;
         public bool PWInsideControl
@@ -399,7 +400,7 @@ namespace DrateVan.ucControl
                 if (value != _PWInsideControl)
                 {
                     _PWInsideControl = value;
-                    if (PWInsideControl)    //脉宽内控
+                    if (PWInsideControl && isPaEn)    //脉宽内控，PA未开
                     {
                         isPulseEditEnable = value;
                     }
@@ -563,7 +564,7 @@ namespace DrateVan.ucControl
         private bool _BoollockFreq;
         /// <summary>
         /// Locking overrides inside control: with the lock on, editing is off whatever the control
-        /// mode.
+        /// mode. With the PA on, editing is off as well.
         /// </summary>
         public bool BoollockFreq
         {
@@ -573,7 +574,7 @@ namespace DrateVan.ucControl
                 if (value != _BoollockFreq)
                 {
                     _BoollockFreq = value;
-                    if (FreqInsideControl)    //频率是否内控
+                    if (FreqInsideControl && isPaEn)    //频率是否内控，PA未开
                     {
                         isFreqEditEnable = !value;
                     }
@@ -973,8 +974,9 @@ namespace DrateVan.ucControl
                 #region read code
                 case C_R_lockPower:
                     // Undoes PercentToBit, since 2048 / 50 = 40.96, so 4096 reads back as 100. The
-                    // double result is truncated by the cast, so 4095 gives 99.
-                    lockPower = (ushort)(BitConverter.ToUInt16(byteData, 0) / 40.96);
+                    // result is rounded, so the truncated count that PercentToBit sent for 10
+                    // (409) reads back as 10, not 9.
+                    lockPower = (ushort)Math.Round(BitConverter.ToUInt16(byteData, 0) / 40.96);
                     break;
                 case C_R_redPower:
                     redPower = BitConverter.ToUInt16(byteData, 0);
