@@ -52,10 +52,8 @@ namespace DrateVan.ucMonitor
                 if (value != _PALED)
                 {
                     _PALED = value;
-                    // This test runs after the assignment, so _PALED already equals value and the
-                    // condition is never true. Laser_En is therefore always set to false whenever
-                    // PALED changes.
-                    if (_PALED == !value)
+                    // Laser_En follows the PA lamp: true when the PA turns on.
+                    if (value)
                         ucControlViewModel.Laser_En = true;
                     else
                         ucControlViewModel.Laser_En = false;
@@ -1004,9 +1002,11 @@ namespace DrateVan.ucMonitor
                     myResourceDictionary = Application.LoadComponent(new Uri("language\\DefaultLanguage.xaml", UriKind.Relative)) as ResourceDictionary;
                 }
             }
-            // A dictionary is added on every analog status frame, and none is ever removed.
-            // Lookups are resolved against the last merged dictionary first, so the newest one
-            // takes effect.
+            // The dictionary added by the previous analog status frame is replaced, so only one
+            // stays merged. Lookups are resolved against the last merged dictionary first, so the
+            // newest one takes effect.
+            Application.Current.Resources.MergedDictionaries.Remove(langDictionary);
+            langDictionary = myResourceDictionary;
             Application.Current.Resources.MergedDictionaries.Add(myResourceDictionary);
 
         }
@@ -1042,6 +1042,7 @@ namespace DrateVan.ucMonitor
         }
 
         private bool isPAon;
+        private ResourceDictionary langDictionary;
         #endregion
         RS232_send mode_send;
         /// <summary>
