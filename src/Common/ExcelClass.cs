@@ -91,6 +91,7 @@ namespace DrateVan.Common
                         workbook = new HSSFWorkbook();
                     }
                 }
+                file.Close();
             }
             else
             {
@@ -113,13 +114,14 @@ namespace DrateVan.Common
                 }
 
                 int row_cout = sheet.PhysicalNumberOfRows;
-                ICellStyle style = workbook.CreateCellStyle();
-                IFont font = workbook.CreateFont();
-                font.Boldweight = short.MaxValue;
-                font.FontHeight = 12 * 20;
-                style.SetFont(font);
                 if (row_cout == 0)
                 {
+                    // 表头样式只在新建表头时创建一次，样式数有上限
+                    ICellStyle style = workbook.CreateCellStyle();
+                    IFont font = workbook.CreateFont();
+                    font.Boldweight = short.MaxValue;
+                    font.FontHeight = 12 * 20;
+                    style.SetFont(font);
                     Add_Row(sheet, style, "本地日期", "本地时间", "模块", "类型", "键", "值");
                     sheet.SetColumnWidth(0, 15 * 256);
                     sheet.SetColumnWidth(1, 15 * 256);
@@ -205,9 +207,22 @@ namespace DrateVan.Common
                             break;
                     }
 
-                    ICellStyle style = workbook.CreateCellStyle();
-                    style.FillForegroundColor = GetColor(type).Value;
-                    style.FillPattern = FillPattern.SolidForeground;
+                    // 同一颜色的样式只创建一次，之后复用，样式数有上限
+                    ICellStyle style = null;
+                    for (int i = 0; i < workbook.NumCellStyles && style == null; i++)
+                    {
+                        ICellStyle s = workbook.GetCellStyleAt(i);
+                        if (s.FillPattern == FillPattern.SolidForeground && s.FillForegroundColor == GetColor(type).Value)
+                        {
+                            style = s;
+                        }
+                    }
+                    if (style == null)
+                    {
+                        style = workbook.CreateCellStyle();
+                        style.FillForegroundColor = GetColor(type).Value;
+                        style.FillPattern = FillPattern.SolidForeground;
+                    }
                     Add_Row(sheet, style, d.ToString("yyyy/MM/dd"), d.ToString("HH:mm:ss"), mod, str_type, key, value);
 
                     using (FileStream fs = new FileStream(fileName, FileMode.OpenOrCreate, FileAccess.Write))
