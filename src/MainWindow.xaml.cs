@@ -315,7 +315,7 @@ namespace DrateVan
                 Thread.Sleep(50);
                 if (controlViewModel.InsideSelectEN)
                 {
-                    mode_send.SendData(8, controlViewModel.InternalExternalSwitch());   // 内控外控  
+                    mode_send.SendData(ucControlViewModel.C_InsideControl, controlViewModel.InternalExternalSwitch());   // 内控外控  
                 }
                 Thread.Sleep(100);
 

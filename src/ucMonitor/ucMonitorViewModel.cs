@@ -35,8 +35,8 @@ namespace DrateVan.ucMonitor
         const ushort C_R_AlarmTimesM1 = 66;   //报警次数
         const ushort C_R_AlarmEnM1 = 65;  //总报警使能
         /// <summary>
-        /// Outgoing command numbers. RS232_Data_processing also handles the literal cases 15 and
-        /// 16, which give the log entries for these two commands.
+        /// Outgoing command numbers. RS232_Data_processing also handles their echoes, which give
+        /// the log entries for these two commands.
         /// </summary>
         public const ushort C_AlarmEnable1 = 0x000F;   //设置总报警使能值
         public const ushort C_AlarmReset = 0x0010;//报警复位
@@ -863,10 +863,10 @@ namespace DrateVan.ucMonitor
                 case C_R_AlarmEnM1:
                     AlarmLEDEn(value, 0);
                     break;
-                case 15:
+                case C_AlarmEnable1:
                     LogWriteAlarmEnable("报警屏蔽");
                     break;
-                case 16:
+                case C_AlarmReset:
                     LogWrite.logWrite("报警复位", value, LogType.Setting, logValueType.isBool);
                     break;
                 case 103: //光放大器宽脉冲功率值
