@@ -163,8 +163,7 @@ namespace DrateVan
                 return false;
             }
 
-            string baud = conf.GetString("baudRate");                           // 波特。
-            baudRate = baud;
+            baudRate = conf.GetString("baudRate");                           // 波特。
             portsComboBox.Text = conf.GetString("RS232Number");
             langName = conf.GetString("language");
 
@@ -191,15 +190,11 @@ namespace DrateVan
                 WindowState = WindowState.Maximized;
             }
 
-            double w = conf.GetDouble("windowWidth");
-            double h = conf.GetDouble("windowHeight");
-            double t = conf.GetDouble("windowTop");
-            double l = conf.GetDouble("windowLeft");
             // Zero or missing values are applied as they are.
-            Width = w;
-            Height = h;
-            Top = t;
-            Left = l;
+            Width = conf.GetDouble("windowWidth");
+            Height = conf.GetDouble("windowHeight");
+            Top = conf.GetDouble("windowTop");
+            Left = conf.GetDouble("windowLeft");
 
             return true;
         }
@@ -414,7 +409,7 @@ namespace DrateVan
 
                     List<byte> listSaveData = new List<byte>();                         // 保存解析数组 1
                     List<byte> listData = new List<byte>();                             // 保存解析数组 2
-                    byte[] cmd = new byte[4];
+                    byte[] cmd;
                     byte[] byteData;
                     int byte_num = 0;                   // 数据长度
                     int check_num_1 = 0;                // 判决长度，用于定时器结束后，数据直接放进去
@@ -483,8 +478,6 @@ namespace DrateVan
                             if (num == (byte_num + 1))
                             {
                                 check_num_1 = 0;
-                                byteData = new byte[byte_num];
-
                                 cmd = listSaveData.ToArray();
 
                                 byteData = listData.ToArray();

@@ -77,7 +77,6 @@ namespace DrateVan.Common
                 catch (Exception ex)
                 {
                     MessageBox.Show(ex.Message + "\n\n可能原因：  PC 存在加密系统，日志文件被加密！\n软件将自动以当前时间为名新建日志！", "日志文件读取失败！", MessageBoxButton.OK, MessageBoxImage.Warning);
-                    int idotx = fileName.Length;
                     int idot = fileName.LastIndexOf('.');
                     string namedot = fileName.Substring(idot);
                     string sta = DateTime.Now.ToString(" HH" + " " + "mm" + " " + "ss");

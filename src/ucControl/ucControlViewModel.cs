@@ -1006,8 +1006,7 @@ namespace DrateVan.ucControl
         /// </summary>
         private void ReadLockArray(byte[] byteData)
         {
-            bool[] MAddr = new bool[16];
-            MAddr = ByteBoolConverter.getBooleanArray(byteData);
+            bool[] MAddr = ByteBoolConverter.getBooleanArray(byteData);
             BoollockFreq = MAddr[0];
             BoollockPower = MAddr[1];
         }
@@ -1016,8 +1015,7 @@ namespace DrateVan.ucControl
 
         private void logWriteLockArray(string v)
         {
-            bool[] MAddr = new bool[16];
-            MAddr = ByteBoolConverter.getBooleanArray(ReceiveByteData);
+            bool[] MAddr = ByteBoolConverter.getBooleanArray(ReceiveByteData);
             string sq = MAddr[0] ? "锁定频率," : "频率不锁定,";
             string dw = MAddr[1] ? "锁定功率," : "功率不锁定,";
             string s = sq + dw;
@@ -1045,8 +1043,7 @@ namespace DrateVan.ucControl
         /// </summary>
         private void logWriteInsideControl(string key)
         {
-            bool[] MAddr = new bool[16];
-            MAddr = ByteBoolConverter.getBooleanArray(ReceiveByteData);
+            bool[] MAddr = ByteBoolConverter.getBooleanArray(ReceiveByteData);
             string mo = MAddr[0] ? "MO内," : "MO外,";
             string pa = MAddr[1] ? "PA内," : "PA外,";
             string mk = MAddr[2] ? "脉宽内," : "脉宽外,";
@@ -1061,8 +1058,7 @@ namespace DrateVan.ucControl
         /// </summary>
         private void logWriteExtFrePin9Pin23(string key)
         {
-            bool[] MAddr = new bool[16];
-            MAddr = ByteBoolConverter.getBooleanArray(ReceiveByteData);
+            bool[] MAddr = ByteBoolConverter.getBooleanArray(ReceiveByteData);
 
             string s1 = MAddr[0] ? "Pin9启用," : "Pin9禁用,";
             string s2 = MAddr[1] ? "Pin23启用," : "Pin23禁用,";
@@ -1084,8 +1080,7 @@ namespace DrateVan.ucControl
         /// </summary>
         private void ReadExtFrePin9Pin23(byte[] value)
         {
-            bool[] MAddr = new bool[16];
-            MAddr = ByteBoolConverter.getBooleanArray(value);
+            bool[] MAddr = ByteBoolConverter.getBooleanArray(value);
             DB25Pin9 = MAddr[0];
             DB25Pin23 = MAddr[1];
             ExtFre = MAddr[2];
@@ -1100,8 +1095,7 @@ namespace DrateVan.ucControl
         /// </summary>
         private void ReadInsideControl(byte[] value)
         {
-            bool[] MAddr = new bool[16];
-            MAddr = ByteBoolConverter.getBooleanArray(value);
+            bool[] MAddr = ByteBoolConverter.getBooleanArray(value);
             MOInsideControl = MAddr[0];
             PAInsideControl = MAddr[1];
             PWInsideControl = MAddr[2];

@@ -804,11 +804,10 @@ namespace DrateVan.ucMonitor
         /// <summary>
         /// Packs the eight enable flags into the payload for the alarm enable command. The order
         /// here is the reverse of the bit order AlarmLEDEn reads them back in, and it must stay
-        /// matched to the converter's bit order. The local array value is never used.
+        /// matched to the converter's bit order.
         /// </summary>
         private byte[] AlarmEnable()
         {
-            byte[] value = new byte[2];
             return ByteBoolConverter.getByteArray(new bool[]{
                 BoardTempLTEnable,
                 OpticalTempLTEnable,
@@ -887,7 +886,6 @@ namespace DrateVan.ucMonitor
         {
             if (ReceiveByteData[0] != 0)
             {
-                bool[] value = new bool[16];
                 bool[] logvalue = ByteBoolConverter.getBooleanArray(ReceiveByteData);
                 String out1 = logvalue[0] ? "传感器1报警," : "";
                 String out2 = logvalue[1] ? "传感器2报警," : "";
@@ -903,7 +901,6 @@ namespace DrateVan.ucMonitor
         // 写入报警使能log
         private void LogWriteAlarmEnable(string key)
         {
-            bool[] value = new bool[16];
             bool[] logvalue = ByteBoolConverter.getBooleanArray(ReceiveByteData);
             String out1 = logvalue[0] ? "传感器1屏蔽," : "传感器1启用,";
             String out2 = logvalue[1] ? "传感器2屏蔽," : "传感器2启用，";
@@ -916,13 +913,12 @@ namespace DrateVan.ucMonitor
         }
         /// <summary>
         /// Maps bit positions to the enable properties. Bit 0 is the optical over-temperature alarm
-        /// and bit 7 is the board low-temperature alarm. The array allocated first is replaced by
-        /// the converter's result, so the payload must give at least eight flags.
+        /// and bit 7 is the board low-temperature alarm. The payload must give at least eight
+        /// flags.
         /// </summary>
         private void AlarmLEDEn(byte[] value, int num)
         {
-            bool[] AlarmEnable = new bool[11];
-            AlarmEnable = ByteBoolConverter.getBooleanArray(value);
+            bool[] AlarmEnable = ByteBoolConverter.getBooleanArray(value);
             OpticalTempOTEnable = AlarmEnable[0];
             BoardTempOTEnable = AlarmEnable[1];
             PreCurrentLowEnable = AlarmEnable[2];
@@ -954,8 +950,7 @@ namespace DrateVan.ucMonitor
         /// </summary>
         private void AlarmLEDstatus(byte[] value, int num)
         {
-            bool[] AlarmLed = new bool[8];
-            AlarmLed = ByteBoolConverter.getBooleanArray(value);
+            bool[] AlarmLed = ByteBoolConverter.getBooleanArray(value);
             OpticalTempOTLED = AlarmLed[0];
             BoardTempOTLED = AlarmLed[1];
             PreCurrentLowLED = AlarmLed[2];
@@ -974,10 +969,10 @@ namespace DrateVan.ucMonitor
         {
             ushort[] intvalue = ByteBoolConverter.GetIntValue(value);
             ResourceDictionary myResourceDictionary = null;
-            BoardTemp = (int)intvalue[0];
-            OpticalTemp = (int)intvalue[1];
-            TECTemp = (int)intvalue[2];
-            PowCurrent = (int)intvalue[3];
+            BoardTemp = intvalue[0];
+            OpticalTemp = intvalue[1];
+            TECTemp = intvalue[2];
+            PowCurrent = intvalue[3];
             if (TECTemp < 1)
             {
                 LaserType = 1;
@@ -1016,8 +1011,7 @@ namespace DrateVan.ucMonitor
         /// </summary>
         private void LEDStatus(byte[] value)
         {
-            bool[] AlarmLed = new bool[16];
-            AlarmLed = ByteBoolConverter.getBooleanArray(value);
+            bool[] AlarmLed = ByteBoolConverter.getBooleanArray(value);
             PALED = AlarmLed[0];
             MOLED = AlarmLed[1];
             RedLED = AlarmLed[2];
