@@ -838,14 +838,14 @@ namespace DrateVan
         //打开用户手册
         private void TextBlock_MouseUp(object sender, MouseButtonEventArgs e)
         {
-            string ProgFile = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\GUI User Manual_EN.pdf";
+            string ENFile = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\GUI User Manual_EN.pdf";
             string CNFile = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\GUI User Manual_CN.pdf";
             try
             {
                 // Every language other than "en_us" opens the Chinese manual.
                 if (langName == "en_us")
                 {
-                    System.Diagnostics.Process.Start(ProgFile);
+                    System.Diagnostics.Process.Start(ENFile);
                 }
                 else
                 {
@@ -861,11 +861,11 @@ namespace DrateVan
 
         private void ChangeLang_Click(object sender, RoutedEventArgs e)
         {
-            MenuItem radioButton = e.OriginalSource as MenuItem;
+            MenuItem menuItem = e.OriginalSource as MenuItem;
             ResourceDictionary dict = null;
             // The MenuItem's x:Name is used as the language file name, so "DefaultLanguage" and
             // "en_us" must exist under language\.
-            langName = radioButton.Name.ToString();
+            langName = menuItem.Name;
             try
             {
                 if (ucMonitorViewModel.LaserType == 0)

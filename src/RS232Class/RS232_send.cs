@@ -48,10 +48,9 @@ namespace DrateVan.RS232Class
         }
 
         /// <summary>
-        /// Returns true while the gap is at most 500 ms and false once it is over, the reverse of
-        /// what the name suggests.
+        /// Returns true while the gap is at most 500 ms and false once it is over.
         /// </summary>
-        public bool TimeOver(DateTime old_time, DateTime newTime)
+        public bool WithinTimeout(DateTime old_time, DateTime newTime)
         {
             {
                 if ((newTime - old_time).TotalMilliseconds > 500)
@@ -71,7 +70,7 @@ namespace DrateVan.RS232Class
                 // Skips the pass while SendDataListAdd is between its flag set and reset.
                 if(ListWriteFlag == false && SendRecvBuffer.Count > 0)
                 {
-                    byte[] temp = this.GetListLastArray();
+                    byte[] temp = this.GetListFirstArray();
                     command_tmp[0] = temp[0];
                     command_tmp[1] = temp[1];
                     // Data_send must have a subscriber, or this throws on the background thread.
@@ -96,7 +95,7 @@ namespace DrateVan.RS232Class
                         {
                             // Resends every 500 ms. The first send plus four resends happen before
                             // the failure at the fourth resend, when error_times goes past 3.
-                            if (!TimeOver(old_time, DateTime.Now))
+                            if (!WithinTimeout(old_time, DateTime.Now))
                             {
                                 old_time = DateTime.Now;
                                 Data_send(temp);
@@ -182,12 +181,11 @@ namespace DrateVan.RS232Class
             }
             ListWriteFlag = false;
         }
-        public byte[] GetListLastArray()
+        public byte[] GetListFirstArray()
         {
             lock (objlock)
             {
-                // Takes the oldest frame (FIFO) despite the "Last" in the name, and throws if the
-                // list is empty.
+                // Takes the oldest frame (FIFO), and throws if the list is empty.
                 byte[] temp = SendRecvBuffer[0];
                 SendRecvBuffer.RemoveAt(0);
                 return temp;
